@@ -1,0 +1,68 @@
+using System;
+using System.Threading;
+
+namespace producerConsumerGenerics
+{
+    public class UnboundedBuffer<T> : AbstractBuffer<T>
+    {
+        public UnboundedBuffer(string name) : base(name)
+        {
+        }
+
+        /// <summary>
+        /// Blocks while the queue is empty; the last take after Ending is set marks the buffer
+        /// ended.
+        /// </summary>
+        public override T take() {
+            if (ended)
+            {
+                throw new InvalidOperationException("Trying to take after ending");
+            }
+
+            Monitor.Enter(queue);
+            try
+            {
+                // Re-checked in a loop because PulseAll wakes every waiting taker and another
+                // taker may empty the queue first.
+                while (isEmpty())
+                {
+                    Monitor.Wait(queue);
+                }
+                var item = queue.Dequeue();
+                if (ending && queue.Count == 0)
+                {
+                    ended = true;
+                }
+                return item;
+            }
+            finally
+            {
+                Monitor.Exit(queue);
+            }
+        }
+
+        public override void put(T element)
+        {
+            if (ending)
+            {
+                throw new InvalidOperationException("Trying to put after putting the STOP_VALUE");
+            }
+
+            Monitor.Enter(queue);
+            try
+            {
+                queue.Enqueue(element);
+                // Waiters exist only while the queue is empty, so pulsing when the first element
+                // arrives is enough to wake them.
+                if (Count == 1)
+                {
+                    Monitor.PulseAll(queue);
+                }
+            }
+            finally
+            {
+                Monitor.Exit(queue);
+            }
+        }
+    }
+}
