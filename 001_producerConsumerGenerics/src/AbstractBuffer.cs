@@ -59,12 +59,18 @@ namespace producerConsumerGenerics
                 return ending;
             }
             // Taken under the lock so a taker holding the lock between its check and its dequeue
-            // sees the change only after that step.
+            // sees the change only after that step. An already empty queue has lost its last item,
+            // so the buffer ends at once, and waiting takers are woken to see it.
             set {
                 Monitor.Enter(queue);
                 try
                 {
                     this.ending = value;
+                    if (ending && queue.Count == 0)
+                    {
+                        ended = true;
+                    }
+                    Monitor.PulseAll(queue);
                     Console.WriteLine(name + " ending");
                 }
                 finally

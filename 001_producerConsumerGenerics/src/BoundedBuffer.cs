@@ -72,11 +72,6 @@ namespace producerConsumerGenerics
 
         public override T take()
         {
-            if (ended)
-            {
-                throw new InvalidOperationException("Trying to take after ended ...");
-            }
-
             Monitor.Enter(queue);
             try
             {
@@ -87,6 +82,10 @@ namespace producerConsumerGenerics
                 {
                     Console.WriteLine("Waiting on take");
                     Monitor.Wait(queue);
+                }
+                if (ended)
+                {
+                    throw new InvalidOperationException("Trying to take after ended ...");
                 }
                 var item = queue.Dequeue();
                 // With capacity 4, dropping from 4 to 3 items is the only moment a putter can be

@@ -17,11 +17,19 @@ namespace producerConsumerGenerics
 
         public void run()
         {
-            // The loop stops only once a take has emptied an ending buffer, so every item put
-            // before Ending is set is taken first.
+            // The loop stops only once the buffer has ended, so every item put before Ending is
+            // set is taken first. A take that throws means the buffer ended while it waited.
             while (!buffer.Ended)
             {
-                T element = buffer.take();
+                T element;
+                try
+                {
+                    element = buffer.take();
+                }
+                catch (InvalidOperationException)
+                {
+                    break;
+                }
                 Console.WriteLine("Consumer take: " + element);
             }
             Console.WriteLine("Consumer is done");

@@ -21,9 +21,18 @@ namespace producerConsumerGenerics
         {
             // Each item is put into toBuffer before the next take, so a full toBuffer also holds
             // back this stage.
+            // A take that throws means fromBuffer ended while this stage waited.
             while (!fromBuffer.Ended)
             {
-                T item = fromBuffer.take();
+                T item;
+                try
+                {
+                    item = fromBuffer.take();
+                }
+                catch (InvalidOperationException)
+                {
+                    break;
+                }
                 toBuffer.put(item);
                 Console.WriteLine("Middleman handled: " + item);
             }

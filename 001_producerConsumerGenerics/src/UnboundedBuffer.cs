@@ -10,23 +10,22 @@ namespace producerConsumerGenerics
         }
 
         /// <summary>
-        /// Blocks while the queue is empty; the last take after Ending is set marks the buffer
-        /// ended.
+        /// Blocks while the queue is empty and not ending; the last take after Ending is set marks
+        /// the buffer ended, and a take on an ended buffer throws.
         /// </summary>
         public override T take() {
-            if (ended)
-            {
-                throw new InvalidOperationException("Trying to take after ending");
-            }
-
             Monitor.Enter(queue);
             try
             {
                 // Re-checked in a loop because PulseAll wakes every waiting taker and another
                 // taker may empty the queue first.
-                while (isEmpty())
+                while (isEmpty() && !ending)
                 {
                     Monitor.Wait(queue);
+                }
+                if (ended)
+                {
+                    throw new InvalidOperationException("Trying to take after ending");
                 }
                 var item = queue.Dequeue();
                 if (ending && queue.Count == 0)

@@ -98,16 +98,18 @@ public class BoundedBuffer : AbstractBuffer {
         {
 			// Once the end marker has been dequeued, every later Take returns it without waiting.
 			// With several consumers sharing one marker, each of them can still stop.
+            while (IsEmpty() && !_ending)
+                Monitor.Wait(Queue);
 			if(_ending){
 				return Producer.LastItem;
 			}
-            while (IsEmpty())
-                Monitor.Wait(Queue);
 				
 			int result = Queue.Dequeue();
 			// The marker is matched by value, so -1 must never be put as an ordinary item.
+			// Taking it wakes every waiting taker, so each returns the marker too.
 			if(result == Producer.LastItem){
 				_ending = true;
+				Monitor.PulseAll(Queue);
 			}
 			
             // A count of capacity - 1 means the queue was full just before this dequeue, so
@@ -327,15 +329,16 @@ public class UnboundedBuffer : AbstractBuffer {
         {
 			// This gives the same end-of-stream behaviour as BoundedBuffer.Take: after the marker
 			// is dequeued, later calls return it at once.
+            while (IsEmpty() && !_ending)
+                Monitor.Wait(Queue);
 			if(_ending){
 				return Producer.LastItem;
 			}
-            while (IsEmpty())
-                Monitor.Wait(Queue);
 				
 			int result = Queue.Dequeue();
 			if(result == Producer.LastItem){
 				_ending = true;
+				Monitor.PulseAll(Queue);
 			}
 
 			return result;
